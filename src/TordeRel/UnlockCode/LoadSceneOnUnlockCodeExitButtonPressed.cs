@@ -15,7 +15,7 @@ namespace TordeRel.UnlockCode
       
       void OnDestroy()
       {
-         if( SingletonMonoBehaviour<ServiceCodeHandler>.DoesInstanceExist() )
+         if( SingletonMonoBehaviour<ServiceCodeHandling>.DoesInstanceExist() )
             SingletonMonoBehaviour<ServiceCodeHandling>.Instance.ExitButtonPressed -= LoadScene;
       }
 

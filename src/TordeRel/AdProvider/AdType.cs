@@ -1,0 +1,8 @@
+namespace TordeRel.AdProvider
+{
+    public enum AdType
+    {
+        FullscreenAd,
+        Promotion,
+    }
+}

@@ -1,0 +1,12 @@
+namespace TordeRel.AdProvider
+{
+    public enum BannerPlacement
+    {
+        BottomCenter,
+        BottomLeft,
+        BottomRight,
+        TopCenter,
+        TopLeft,
+        TopRight,
+    }
+}

@@ -1,0 +1,10 @@
+namespace TordeRel.Coroutines.CustomCoroutines
+{
+    public enum YieldState
+    {
+        None,
+        Yielding,
+        Done,
+        Error,
+    }
+}

@@ -1,0 +1,10 @@
+namespace TordeRel
+{
+    public static class TordeRelSettings
+    {
+        /// <summary>
+        /// Turns on detailed profiling of the initialization. Off by default.
+        /// </summary>
+        public static bool DetailedProfiling = false;
+    }
+}
