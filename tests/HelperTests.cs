@@ -7,7 +7,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace TordeRel.Tests
+namespace TordeRelTests
 {
     public class HelperTests
     {
