@@ -167,7 +167,7 @@ namespace TordeRel.CloudStorage
 				{
 					int nameStart = file.LastIndexOfAny(slashArray) + 1;
 					string name = file.Substring(nameStart);
-					if (name.StartsWith(".") && name.EndsWith(pendingFileExtension))
+					if (StringHelper.StartsWithFast(name, ".") && name.EndsWith(pendingFileExtension))
 					{
 						string pendingFile = file.Substring(0, nameStart)
 							+ name.Substring(1, name.Length - 1 - pendingFileExtension.Length);
