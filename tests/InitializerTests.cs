@@ -75,12 +75,11 @@ namespace TordeRelTests
         public void AwakeExRunsWhileDisabledThenTheBehaviourIsDoneAndEnabled()
         {
             Loader loader = new GameObject("Loader").AddComponent<Loader>();
-            Application.LoadLevel("Next");
-            Assert.True(Initializer.Instance != null);
-            loader = new GameObject("Loader").AddComponent<Loader>();
             Assert.Equal(YieldState.Done, loader.State);
             Assert.True(loader.enabled);
             Assert.True(loader.IsInitialized());
+            Application.LoadLevel("Next");
+            Assert.True(Initializer.Instance != null);
 
             List<IYield> finished = new List<IYield>();
             GameObject slowObject = new GameObject("Slow");

@@ -38,7 +38,8 @@ public static class FB
     public static void Login(string scope, Action<FBResult> callback)
     {
         IsLoggedIn = FacebookServer.grantsPermission;
-        Answer(callback, IsLoggedIn ? "{}" : null, IsLoggedIn ? null : "The user declined " + scope);
+        string granted = JsonSerializer.Serialize(new Dictionary<string, string> { { "granted_scopes", scope } });
+        Answer(callback, IsLoggedIn ? granted : null, IsLoggedIn ? null : "The user declined " + scope);
     }
 
     public static void Logout()
