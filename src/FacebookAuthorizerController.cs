@@ -114,10 +114,14 @@ public class FacebookAuthorizerController : SingletonMonoBehaviour<FacebookAutho
 		}
 		else
 		{
-			// Expects a JSON object that contains first_name.
+			// Expects a JSON object that contains first_name; a failed request leaves the name
+			// unknown, and the pending post still runs.
 			var dict = Json.Deserialize(result.Text) as IDictionary;
-			FacebookUser = dict["first_name"].ToString();
-			print ("Logged in as: "+FacebookUser);
+			if(dict != null && dict["first_name"] != null)
+			{
+				FacebookUser = dict["first_name"].ToString();
+				print ("Logged in as: "+FacebookUser);
+			}
 			
 			if(toCallOnLoginSuccess != null)
 			{
@@ -165,24 +169,26 @@ public class FacebookAuthorizerController : SingletonMonoBehaviour<FacebookAutho
 	void ImgPostCallback(FBResult result)
 	{
 		// Cleared before the handlers run, so an upload started from inside a handler keeps its
-		// data.
+		// data and handlers.
 		imgData = null;
 		
 		if(result.Error != null)
 		{
 			if(OnFailCommunication != null)
 			{
-				OnFailCommunication();
+				var onFail = OnFailCommunication;
 				OnFailCommunication = null;
+				onFail();
 			}
 		}
 		else
 		{
 			if(OnPictureUploadedSuccessfully != null)
 			{
-				// Error is null on this path, so the first argument is always null.
-				OnPictureUploadedSuccessfully(result.Error, result.Text);
+				var onSuccess = OnPictureUploadedSuccessfully;
 				OnPictureUploadedSuccessfully = null;
+				// Error is null on this path, so the first argument is always null.
+				onSuccess(result.Error, result.Text);
 			}
 		}
 	}
@@ -213,6 +219,7 @@ public class FacebookAuthorizerController : SingletonMonoBehaviour<FacebookAutho
 		// A login that finishes after the post was already sent and cleared does nothing here.
 		if(postData != null)
 		{
+			var data = postData;
 			var link = postData.link;
 			
 			// Unused feed fields are passed as empty strings.
@@ -228,29 +235,29 @@ public class FacebookAuthorizerController : SingletonMonoBehaviour<FacebookAutho
 				string.Empty,
 				string.Empty,
 				null,
-				PostMessageCallback
+				result => PostMessageCallback(result, data)
 				);
 		}
 	}
 	
-	void PostMessageCallback(FBResult result)
+	void PostMessageCallback(FBResult result, PostData data)
 	{
 		if(result.Error != null)
 		{
-			if(postData.onAuthentificationFailed != null)
+			if(data.onAuthentificationFailed != null)
 			{
-				postData.onAuthentificationFailed();
-				postData.onAuthentificationFailed = null;
+				data.onAuthentificationFailed();
+				data.onAuthentificationFailed = null;
 			}
 		}
 		else
 		{
 			Debug.Log("FACEBOOK: Success Response: " + result.Text);
 			
-			if(postData.completionHandler != null)
+			if(data.completionHandler != null)
 			{
-				postData.completionHandler(result.Error, result.Text);
-				postData.completionHandler = null;
+				data.completionHandler(result.Error, result.Text);
+				data.completionHandler = null;
 			}
 		}
 		postData = null;

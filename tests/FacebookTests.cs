@@ -16,6 +16,7 @@ namespace TordeRelTests
             EngineLoop.Reset();
             FacebookServer.firstName = "Ada";
             FacebookServer.grantsPermission = true;
+            FacebookServer.online = true;
             SingletonMonoBehaviour<FacebookAuthorizerController>.Instance.applicationId = "facebook-app";
         }
 
@@ -59,7 +60,24 @@ namespace TordeRelTests
         }
 
         [Fact]
-        public void DeclinedLoginAndRefusedImageCallTheFailureOnce()
+        public void PostsStartedFromAHandlerOrInFlightTogetherAreAllAnswered()
+        {
+            byte[] image = { 1, 2, 3 };
+            FacebookController.PostImage(image, "First", (error, text) =>
+            {
+                answers.Add(text);
+                FacebookController.PostImage(image, "Second", OnSuccess, OnFail);
+            }, OnFail);
+            Assert.True(EngineLoop.RunFramesUntil(() => answers.Count == 2, 2));
+
+            FacebookController.PostMessageWithLinkAndLinkToImage("One", "link", "name", "picture", "caption", OnSuccess, OnFail);
+            FacebookController.PostMessageWithLinkAndLinkToImage("Two", "link", "name", "picture", "caption", OnSuccess, OnFail);
+            Assert.True(EngineLoop.RunFramesUntil(() => answers.Count == 4, 2));
+            Assert.Equal(0, failures);
+        }
+
+        [Fact]
+        public void DeclinedLoginRefusedImageAndLostNetworkCallTheFailureOnce()
         {
             FacebookServer.grantsPermission = false;
             int photos = FacebookServer.photos.Count;
@@ -72,6 +90,12 @@ namespace TordeRelTests
             FacebookController.PostImage(new byte[0], "Empty", OnSuccess, OnFail);
             EngineLoop.RunFramesUntil(() => false, 0.1f);
             Assert.Equal(2, failures);
+
+            FB.Logout();
+            FacebookServer.online = false;
+            FacebookController.PostImage(new byte[] { 1 }, "Offline", OnSuccess, OnFail);
+            EngineLoop.RunFramesUntil(() => false, 0.1f);
+            Assert.Equal(3, failures);
             Assert.Empty(answers);
             Assert.Equal(photos, FacebookServer.photos.Count);
         }

@@ -48,13 +48,18 @@ public static class FB
     }
 
     /// <summary>
-    /// Answers a GET of "/me?fields=..." and a POST of a photo to "me/photos/".
+    /// Answers a GET of "/me?fields=..." and a POST of a photo to "me/photos/", or fails while the
+    /// network is down.
     /// </summary>
     public static void API(string query, HttpMethod method, Action<FBResult> callback, WWWForm formData = null)
     {
         if (!IsLoggedIn)
         {
             Answer(callback, null, "Not logged in");
+        }
+        else if (!FacebookServer.online)
+        {
+            Answer(callback, null, "The network is unreachable");
         }
         else if (method == HttpMethod.GET && query.StartsWith("/me?fields=", StringComparison.Ordinal))
         {
@@ -127,6 +132,7 @@ namespace Facebook
     {
         public static string firstName;
         public static bool grantsPermission;
+        public static bool online = true;
         public static readonly List<Post> photos = new List<Post>();
         public static readonly List<Post> feed = new List<Post>();
         private static int lastId;

@@ -8,13 +8,25 @@ namespace Facebook.MiniJSON
     public static class Json
     {
         /// <summary>
-        /// Returns Dictionary&lt;string, object&gt;, List&lt;object&gt;, string, long, double, bool or null.
+        /// Returns Dictionary&lt;string, object&gt;, List&lt;object&gt;, string, long, double, bool, or null
+        /// when the text is null or not JSON.
         /// </summary>
         public static object Deserialize(string json)
         {
-            using (JsonDocument document = JsonDocument.Parse(json))
+            if (json == null)
             {
-                return ToObject(document.RootElement);
+                return null;
+            }
+            try
+            {
+                using (JsonDocument document = JsonDocument.Parse(json))
+                {
+                    return ToObject(document.RootElement);
+                }
+            }
+            catch (JsonException)
+            {
+                return null;
             }
         }
 
