@@ -98,11 +98,11 @@ public class FacebookAuthorizerController : SingletonMonoBehaviour<FacebookAutho
 		}
 		else
 		{
-			FB.API ("/me?fields=first_name", Facebook.HttpMethod.GET, LoginCallback2);
+			FB.API ("/me?fields=first_name", Facebook.HttpMethod.GET, FirstNameCallback);
 		}
 	}
 	
-	void LoginCallback2(FBResult result)
+	void FirstNameCallback(FBResult result)
 	{
 		if(!FB.IsLoggedIn)
 		{
@@ -220,12 +220,11 @@ public class FacebookAuthorizerController : SingletonMonoBehaviour<FacebookAutho
 		if(postData != null)
 		{
 			var data = postData;
-			var link = postData.link;
 			
 			// Unused feed fields are passed as empty strings.
 			FB.Feed(
 				string.Empty,
-				link,
+				postData.link,
 				postData.linkName,
 				postData.caption,
 				postData.message,
@@ -305,15 +304,11 @@ public static class FacebookController
 {
 	public static void PostImage(byte[] imageData, string caption, Action<string, object> OnSuccess = null, Action OnFail = null)
 	{
-		var singleton = SingletonMonoBehaviour<FacebookAuthorizerController>.Instance;
-		
-		singleton._UploadImageToFacebook(imageData, caption, OnSuccess, OnFail);
+		SingletonMonoBehaviour<FacebookAuthorizerController>.Instance._UploadImageToFacebook(imageData, caption, OnSuccess, OnFail);
 	}
 	
 	public static void PostMessageWithLinkAndLinkToImage(string message, string link, string linkName, string linkToImage, string caption, Action<string, object> completionHandler, Action onAuthenicationFailed)
 	{
-		var singleton = SingletonMonoBehaviour<FacebookAuthorizerController>.Instance;
-		
-		singleton._PostMessageWithLinkAndLinkToImage(message, link, linkName, linkToImage, caption, completionHandler, onAuthenicationFailed);
+		SingletonMonoBehaviour<FacebookAuthorizerController>.Instance._PostMessageWithLinkAndLinkToImage(message, link, linkName, linkToImage, caption, completionHandler, onAuthenicationFailed);
 	}
 }
