@@ -146,7 +146,7 @@ public class AdProviderImplementation_AdMob : TordeRel.AdProvider.AdProviderImpl
     /// Called by name through Invoke, 0.5 s after creation. The flag stays set, so the receive
     /// event still hides the banner and clears it.
     /// </summary>
-    void _HideInitialBanner2()
+    void _HideInitialBannerAfterDelay()
     {
         if (_hideBannerOnAdReceive)
         {
@@ -329,14 +329,13 @@ public class AdProviderImplementation_AdMob : TordeRel.AdProvider.AdProviderImpl
     {
         if (!_isBannerCreated)
         {
-            AdMobAndroidAd size = AdMobAndroidAd.smartBanner;
-            AdMobAndroid.createBanner(banner_internalLocationID, size, _ToAdMobBannerPlacement(_bannerPlacement));
+            AdMobAndroid.createBanner(banner_internalLocationID, AdMobAndroidAd.smartBanner, _ToAdMobBannerPlacement(_bannerPlacement));
             _isBannerCreated = true;
 
             if (hideAfterCreation)
             {
                 _hideBannerOnAdReceive = true;
-                Invoke("_HideInitialBanner2", 0.5f);
+                Invoke("_HideInitialBannerAfterDelay", 0.5f);
             }
         }
     }

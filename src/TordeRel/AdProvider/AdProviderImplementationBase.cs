@@ -279,8 +279,8 @@ namespace TordeRel.AdProvider
         /// After a show call, at most one of these is set. That tells a not-available callback
         /// which kind of ad it belongs to.
         /// </summary>
-        System.Nullable<AdLocation> _lastFullScreenAdLocation;
-        System.Nullable<AdLocation> _LastRewardedVideoLocation;
+        AdLocation? _lastFullScreenAdLocation;
+        AdLocation? _LastRewardedVideoLocation;
         #endregion
 
 
