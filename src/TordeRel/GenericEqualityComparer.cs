@@ -29,7 +29,7 @@ namespace TordeRel
             // the overridden Equals.
             if (!WinRTHelper.IsValueType(type))
             {
-                return object.Equals((object)a, (object)b);
+                return object.Equals(a, b);
             }
 
             Delegate compare;
@@ -103,7 +103,7 @@ namespace TordeRel
             {
                 Compare<T> equalsDelegate = (Compare<T>)WinRTHelper.CreateDelegate(typeof(Compare<T>), equals);
                 comparers[type] = equalsDelegate;
-                return ((Compare<T>)equalsDelegate)(a, b);
+                return equalsDelegate(a, b);
             }
             // op_Equality is the metadata name of a user-defined operator ==.
             equals = WinRTHelper.GetMethod(type, "op_Equality", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Static, type, type);
@@ -111,7 +111,7 @@ namespace TordeRel
             {
                 Compare<T> equalsDelegate = (Compare<T>)WinRTHelper.CreateDelegate(typeof(Compare<T>), equals);
                 comparers[type] = equalsDelegate;
-                return ((Compare<T>)equalsDelegate)(a, b);
+                return equalsDelegate(a, b);
             }
 
             comparers[type] = new Compare<T>(ValueTypeEquals);

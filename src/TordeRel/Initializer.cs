@@ -168,7 +168,7 @@ namespace TordeRel
                     // Fresh lists are swapped in before the deferred work runs. Anything deferred
                     // by a new Lock during these loops then lands in the new list, not the one
                     // being iterated.
-                    List<IInitializingBehaviour> newInitializeList = initializeAfterUnlock;
+                    List<IInitializingBehaviour> deferredInitializeList = initializeAfterUnlock;
                     if (initializeAfterUnlockBuffer.Count > 0)
                     {
                         initializeAfterUnlock = initializeAfterUnlockBuffer.Pop();
@@ -178,7 +178,7 @@ namespace TordeRel
                         initializeAfterUnlock = new List<IInitializingBehaviour>(10);
                     }
 
-                    List<GameObject> newList = activateAfterUnlock;
+                    List<GameObject> deferredActivateList = activateAfterUnlock;
                     if (activateAfterUnlockBuffer.Count > 0)
                     {
                         activateAfterUnlock = activateAfterUnlockBuffer.Pop();
@@ -190,17 +190,17 @@ namespace TordeRel
 
                     // All deferred initializations start before any deferred GameObject is
                     // activated.
-                    for (int i = 0; i < newInitializeList.Count; i++)
+                    for (int i = 0; i < deferredInitializeList.Count; i++)
                     {
-                        _Initialize(newInitializeList[i]);
+                        _Initialize(deferredInitializeList[i]);
                     }
                     // Emptied lists go back to the pool for the next swap.
-                    newInitializeList.Clear();
-                    initializeAfterUnlockBuffer.Push(newInitializeList);
+                    deferredInitializeList.Clear();
+                    initializeAfterUnlockBuffer.Push(deferredInitializeList);
 
-                    for (int i = 0; i < newList.Count; i++)
+                    for (int i = 0; i < deferredActivateList.Count; i++)
                     {
-                        GameObject gameObject = newList[i];
+                        GameObject gameObject = deferredActivateList[i];
                         // Objects destroyed while waiting compare equal to null through Unity's ==
                         // and are skipped.
                         if (gameObject != null)
@@ -208,8 +208,8 @@ namespace TordeRel
                             gameObject.SetActive(true);
                         }
                     }
-                    newList.Clear();
-                    activateAfterUnlockBuffer.Push(newList);
+                    deferredActivateList.Clear();
+                    activateAfterUnlockBuffer.Push(deferredActivateList);
                 }
                 finally
                 {
@@ -256,7 +256,7 @@ namespace TordeRel
         {
             // The cast holds because only _Initialize registers this callback, and it passes an
             // IInitializingBehaviour.
-            var behaviour = ((IInitializingBehaviour)coroutine.Behaviour);
+            var behaviour = (IInitializingBehaviour)coroutine.Behaviour;
             behaviour.CoroutineAwakeEx = null;
 
             // Only a coroutine that reached Done enables the behaviour. Any other end state marks
@@ -282,12 +282,12 @@ namespace TordeRel
     /// </summary>
     public struct UnlockOnDispose : IDisposable
     {
-        private Boolean _isDiposed;
+        private Boolean _isDisposed;
         public void Dispose()
         {
-            if (!_isDiposed)
+            if (!_isDisposed)
             {
-                _isDiposed = true;
+                _isDisposed = true;
                 Initializer.Unlock();
             }
         }
